@@ -165,9 +165,6 @@ namespace WpfClock
                 menu50Percent.Visibility       = System.Windows.Visibility.Hidden;
                 menu75Percent.Visibility       = System.Windows.Visibility.Hidden;
                 menuOpaque.Visibility          = System.Windows.Visibility.Hidden;
-                menuSingleBorder.IsChecked     = false;
-                menu3DBorder.IsChecked         = false;
-                menuToolWindow.IsChecked       = false;
             }
             else
             {
