@@ -25,7 +25,7 @@ namespace WpfClock
                ref bScreenSaverRunning, 0))
                 System.Console.WriteLine("Call to SystemParametersInfo failed.");
             if( bScreenSaverRunning)
-                    System.Windows.MessageBox.Show("Screen saver status: " + bScreenSaverRunning.ToString());
+                    System.Console.WriteLine("Screen saver status: " + bScreenSaverRunning.ToString());
             return bScreenSaverRunning;
         }
     }

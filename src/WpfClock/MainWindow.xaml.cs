@@ -861,8 +861,11 @@ namespace WpfClock
 
         private void OnWindowDeActivated(object sender, System.EventArgs e)
         {
-            Topmost = true;
-            Activate();
+            if (menuAlwaysOnTop.IsChecked == true)
+            {
+                Topmost = true;
+                Activate();
+            }
         }
 
         private void OnTimerClick( object sender, System.EventArgs e)
