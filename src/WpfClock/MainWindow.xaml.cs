@@ -11,7 +11,7 @@ namespace WpfClock
     using System.Windows.Controls;
 
     /// <summary>
-    /// Interaxiion logic for MainWindow.xaml
+    /// Interaction logic for MainWindow.xaml
     /// </summary>
     public partial class CMainWindow
     {
