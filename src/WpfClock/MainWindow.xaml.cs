@@ -362,16 +362,16 @@ namespace WpfClock
 
         private void DetermineWindowSize(bool bResizeWindow = true)
         {
-            double linkHeight = this.Height - gridMain.RenderSize.Height;
-            double linkWidth  = this.Width  - gridMain.RenderSize.Width;
+            double frameHeight = this.Height - gridMain.RenderSize.Height;
+            double frameWidth  = this.Width  - gridMain.RenderSize.Width;
             double height     = m_sizeTime12.Height + (menuNoDate.IsChecked == true ? 0 : m_sizeDate.Height + 8);
             double width      = (menu24Hour.IsChecked == true ? m_sizeTime24.Width : m_sizeTime12.Width);
             if (width < m_sizeDate.Width)
             {
                 width = m_sizeDate.Width;
             }
-            height += (8 + linkHeight);
-            width  += (8 + linkWidth);
+            height += (8 + frameHeight);
+            width  += (8 + frameWidth);
             m_sizeWindow.Height = height;
             m_sizeWindow.Width  = width;
             if (bResizeWindow == true)
