@@ -131,7 +131,7 @@ namespace WpfClock
                 this.Deactivated += OnWindowDeActivated;
                 this.Closing += OnWindowClosing;
                 this.KeyDown += OnKeyDown;
-                this.SystemTimer.Tick += OnTimerClick;
+                this.SystemTimer.Tick += OnTimerTick;
             }
             else
             {
@@ -140,7 +140,7 @@ namespace WpfClock
                 this.Deactivated -= OnWindowDeActivated;
                 this.Closing -= OnWindowClosing;
                 this.KeyDown -= OnKeyDown;
-                this.SystemTimer.Tick -= OnTimerClick;
+                this.SystemTimer.Tick -= OnTimerTick;
             }
         }
 
@@ -868,7 +868,7 @@ namespace WpfClock
             }
         }
 
-        private void OnTimerClick( object sender, System.EventArgs e)
+        private void OnTimerTick( object sender, System.EventArgs e)
         {
             System.DateTime dttmNow = System.DateTime.Now;
             if (m_iLastSecond != dttmNow.Second)
