@@ -370,8 +370,8 @@ namespace WpfClock
             {
                 width = m_sizeDate.Width;
             }
-            height += (8 + frameHeight);
-            width  += (8 + frameWidth);
+            height += (OUTER_MARGIN + frameHeight);
+            width  += (OUTER_MARGIN + frameWidth);
             m_sizeWindow.Height = height;
             m_sizeWindow.Width  = width;
             if (bResizeWindow == true)
