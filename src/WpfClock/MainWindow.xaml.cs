@@ -406,10 +406,6 @@ namespace WpfClock
 
                 HwndSource hwndSource = HwndSource.FromHwnd(hWnd);
 
-                System.Windows.Media.Matrix m = hwndSource.CompositionTarget.TransformToDevice;
-
-                var dwl = m.Transform(new Vector(1.0, 1.0));
-
                 this.Background = Brushes.Transparent;
 
                 hwndSource.CompositionTarget.BackgroundColor = Colors.Transparent;
