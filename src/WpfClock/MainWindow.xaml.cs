@@ -364,8 +364,8 @@ namespace WpfClock
         {
             double frameHeight = this.Height - gridMain.RenderSize.Height;
             double frameWidth  = this.Width  - gridMain.RenderSize.Width;
-            double height     = m_sizeTime12.Height + (menuNoDate.IsChecked == true ? 0 : m_sizeDate.Height + 8);
-            double width      = (menu24Hour.IsChecked == true ? m_sizeTime24.Width : m_sizeTime12.Width);
+            double height      = m_sizeTime12.Height + (menuNoDate.IsChecked == true ? 0 : m_sizeDate.Height + 8);
+            double width       = (menu24Hour.IsChecked == true ? m_sizeTime24.Width : m_sizeTime12.Width);
             if (width < m_sizeDate.Width)
             {
                 width = m_sizeDate.Width;
