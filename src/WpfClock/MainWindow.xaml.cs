@@ -27,7 +27,7 @@ namespace WpfClock
         private const string ALWAYS_ON_TOP_STRING           = "AlwaysOnTop";
         private const string DRAGGABLE_STRING               = "Draggable";
         private const string SHOW_TITLE_BAR_STRING          = "ShowTitleBar";
-        private const string DISPLAY_MODE                   = "DisplayMode";
+        private const string DISPLAY_MODE_STRING            = "DisplayMode";
         private const string TIME_FORMAT_STRING             = "24Hour";
         private const string DATE_FORMAT_STRING             = "DateFormat";
         private const string CONFIRM_REGISTRY_PURGE_STRING  = "Do you wish to remove all settings stored in the registry?";
@@ -575,7 +575,7 @@ namespace WpfClock
                 {
                     eOpacity = EOpacity.OPACITY_100_PERCENT;
                 }
-                SaveSetting(WPF_CLOCK_PATH_STRING, DISPLAY_MODE, (int)eOpacity );
+                SaveSetting(WPF_CLOCK_PATH_STRING, DISPLAY_MODE_STRING, (int)eOpacity );
             }
         }
 
@@ -680,7 +680,7 @@ namespace WpfClock
                 {
                     m_dBorderThickness          = brdrMain.BorderThickness.Top;
                 }
-                string strDisplayMode = LoadSetting(WPF_CLOCK_PATH_STRING, DISPLAY_MODE);
+                string strDisplayMode = LoadSetting(WPF_CLOCK_PATH_STRING, DISPLAY_MODE_STRING);
                 if ((strDisplayMode != null) && (strDisplayMode.Length > 0))
                 {
                     EOpacity eOpacity = EOpacity.OPACITY_UNDEFINED;
