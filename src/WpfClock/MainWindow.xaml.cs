@@ -128,7 +128,7 @@ namespace WpfClock
             {
                 this.MouseDown += OnWindowMouseDown;
                 this.Activated += OnWindowActivated;
-                this.Deactivated += OnWindowDeActivated;
+                this.Deactivated += OnWindowDeactivated;
                 this.Closing += OnWindowClosing;
                 this.KeyDown += OnKeyDown;
                 this.SystemTimer.Tick += OnTimerTick;
@@ -137,7 +137,7 @@ namespace WpfClock
             {
                 this.MouseDown -= OnWindowMouseDown;
                 this.Activated -= OnWindowActivated;
-                this.Deactivated -= OnWindowDeActivated;
+                this.Deactivated -= OnWindowDeactivated;
                 this.Closing -= OnWindowClosing;
                 this.KeyDown -= OnKeyDown;
                 this.SystemTimer.Tick -= OnTimerTick;
@@ -855,7 +855,7 @@ namespace WpfClock
             DetermineWindowSize();
         }
 
-        private void OnWindowDeActivated(object sender, System.EventArgs e)
+        private void OnWindowDeactivated(object sender, System.EventArgs e)
         {
             if (menuAlwaysOnTop.IsChecked == true)
             {
