@@ -17,7 +17,7 @@ namespace WpfClock
     {
         private const string CAPTION_STRING                 = "Wpf Clock App v0.2";
         private const string SOFTWARE_STRING                = "Software";
-        private const string ELVOVO_STRING     = "ElvoVo";
+        private const string ELVOVO_STRING                  = "ElvoVo";
         private const string WPF_CLOCK_STRING               = "WpfClock";
         private const string WPF_CLOCK_PATH_STRING          = SOFTWARE_STRING + "\\" + ELVOVO_STRING + "\\" + WPF_CLOCK_STRING;
         private const string WINDOW_POS_TOP_STRING          = "WindowPosTop";
